@@ -51,6 +51,7 @@ namespace Zalvotia.Ics.TestRoomGalsario.EventHandlers
                 entity = new TestRoomCommissionSampleInfo(GuidGenerator.Create());
                 entity.CommissionSampleId = eventData.SampleId;
                 entity.TestRoomRecordId = eventData.RecordId;
+                entity.TestRoomCommissionId = eventData.RecordId;
                 // Saved at once so the row has a persisted Id before test items point to it.
                 entity = await Repository.InsertAsync(entity, true);
             }
@@ -74,9 +75,7 @@ namespace Zalvotia.Ics.TestRoomGalsario.EventHandlers
             // Sets these name fields a second time with the same values as above.
             entity.SampleBaseInfo = eventData.Name;
             entity.SampleBaseInfoEn = eventData.Name;            
-            // Stored age is one more than the event age, so a 28-day event is stored as 29. The
-            // test item codes below use the unshifted event age.
-            entity.Age = eventData.Age + 1;
+            entity.Age = eventData.Age;
             entity.DesignValue = eventData.RuleValue;
             entity.SampleComponentCategory = eventData.RuleName;            
             entity.CommissionUnit = client?.CreatorCompany;

@@ -11,7 +11,6 @@ using Zalvotia.Ics.TestRoom.Records;
 using System.Threading.Tasks;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Repositories;
-using Volo.Abp.MultiTenancy;
 using Volo.Abp.Uow;
 using Volo.Abp.Guids;
 
@@ -47,6 +46,26 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
         ClientRepository = clientRepository;
         RuleRepository = ruleRepository;
         DetailRepository = detailRepository;
+    }
+
+    [UnitOfWork(isTransactional: true)]
+    public virtual async Task DoAsync(WRecordEto eventData)
+    {
+        var entity = await SampleInfoRepository.FindOrInsertAsync(GuidGenerator, eventData.RecordId, eventData.SampleId);
+        var record = await RecordRepository.GetAsync(eventData.RecordId);
+        var client = await ClientRepository.FirstOrDefaultAsync(d => d.CommissionRecordId == eventData.CommissionRecordId);
+
+        entity.CommissionRecordId = eventData.CommissionRecordId;
+        entity.CommissionSampleNumber = eventData.Code;
+        entity.SampleBaseInfo = eventData.Name;
+        entity.SampleBaseInfoEn = eventData.Name;
+        entity.SampleNumber = record.SampleNumber;
+        entity.CommissionUnit = client?.CreatorCompany;
+        entity.CommissionSampleLocation = client?.CreatorCompany;
+        entity.SampleMoldingDate = record.HandleDate;
+        entity.TestingDate = record.ReportDate?.ToString("yyyy年MM月dd日");
+
+        await TestItemRepository.SaveTestItemsAsync(GuidGenerator, entity, await GetTestItemListAsync(record.Type, eventData));
     }
 
 

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Repositories;
 using Volo.Abp.EventBus.Distributed;
-using Volo.Abp.MultiTenancy;
 using Volo.Abp.Uow;
 using Volo.Abp.Guids;
 

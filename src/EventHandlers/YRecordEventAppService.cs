@@ -33,6 +33,25 @@ public class YRecordEventAppService : TestRoomGalsarioAppService, ITransientDepe
         YClientRepository = yClientRepository;
         DetailRepository = detailRepository;
     }
+
+    public virtual async Task DoAsync(YRecordEto eventData)
+    {
+        var entity = await Repository.FindOrInsertAsync(GuidGenerator, eventData.RecordId, eventData.SampleId);
+        var record = await RecordRepository.GetAsync(eventData.RecordId);
+        var client = await YClientRepository.FirstOrDefaultAsync(d => d.CommissionRecordId == eventData.CommissionRecordId);
+
+        entity.CommissionRecordId = eventData.CommissionRecordId;
+        entity.CommissionSampleNumber = eventData.Code;
+        entity.SampleBaseInfo = eventData.Name;
+        entity.SampleBaseInfoEn = eventData.Name;
+        entity.SampleNumber = record.SampleNumber;
+        entity.CommissionUnit = client?.CreatorCompany;
+        entity.CommissionSampleLocation = client?.CreatorCompany;
+        entity.SampleMoldingDate = record.HandleDate;
+        entity.TestingDate = record.ReportDate?.ToString("yyyy年MM月dd日");
+
+        await TestItemRepository.SaveTestItemsAsync(GuidGenerator, entity, GetHNTKYQDTestItemList(eventData));
+    }
     
     /// <summary>
     /// Builds the single compressive-strength test item for one record. Entries go in a fixed

@@ -48,7 +48,7 @@ namespace Zalvotia.Ics.TestRoomGalsario.Records
             entity.SampleInfoList = entity.SampleInfoList.OrderBy(d => d.OrderNum).ToList();
             foreach (var item in entity.SampleInfoList)
             {
-                item.TestItemList = await TestItemRepository.GetListAsync(_ => _.InfoId == item.Id, true);
+                item.TestItemList = await TestItemRepository.GetListAsync(_ => _.TestRoomCommissionSampleInfoId == item.Id, true);
             }
 
 
@@ -180,7 +180,7 @@ namespace Zalvotia.Ics.TestRoomGalsario.Records
                     rs = await ApiService.CommissionOrReportUploadAsync(new CommissionOrReportUploadDto()
                     {
                         FileBytes = bytes,
-                        FileName = dto.FileName,
+                        FileName = dto.ReportFileName,
                         Number = dto.EntrustNumber,
                         Type = 1,
                     });
