@@ -8,6 +8,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Volo.Abp.DependencyInjection;
 using Volo.Abp.Domain.Entities;
 using Volo.Abp.Domain.Repositories;
+using Volo.Abp.Guids;
 using Volo.Abp.Linq;
 
 namespace Volo.Abp.EntityFrameworkCore
@@ -39,7 +40,7 @@ namespace Volo.Abp.EntityFrameworkCore
         {
             if (entry.State == EntityState.Added && entry.Entity is Entity<Guid> { Id: var id } && id == Guid.Empty)
             {
-                entry.Property(nameof(Entity<Guid>.Id)).CurrentValue = Guid.NewGuid();
+                entry.Property(nameof(Entity<Guid>.Id)).CurrentValue = SequentialGuidGenerator.NewGuid();
             }
         }
     }

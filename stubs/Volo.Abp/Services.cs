@@ -1,6 +1,6 @@
 // Stand-in for ABP's Volo.Abp.Settings, Volo.Abp.Json, Volo.Abp.Guids and Volo.Abp.Localization
 // packages, which are not served: settings read from configuration (Settings:<name>),
-// System.Text.Json, new Guids, and localized texts read from a resource's embedded JSON file.
+// System.Text.Json, sequential Guids, and localized texts read from a resource's embedded JSON file.
 using System.Collections.Concurrent;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -57,9 +57,29 @@ namespace Volo.Abp.Guids
         Guid Create();
     }
 
-    public class SimpleGuidGenerator : IGuidGenerator, ISingletonDependency
+    /// <summary>
+    /// As ABP's sequential Guids: a time stamp, kept strictly increasing, in the first six bytes
+    /// (as written in text), random bytes after it; so rows ordered by id stand in creation order.
+    /// </summary>
+    public class SequentialGuidGenerator : IGuidGenerator, ISingletonDependency
     {
-        public Guid Create() => Guid.NewGuid();
+        private static long _lastMilliseconds;
+
+        public Guid Create() => NewGuid();
+
+        public static Guid NewGuid()
+        {
+            long last, milliseconds;
+            do
+            {
+                last = Interlocked.Read(ref _lastMilliseconds);
+                milliseconds = Math.Max(DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond, last + 1);
+            }
+            while (Interlocked.CompareExchange(ref _lastMilliseconds, milliseconds, last) != last);
+
+            var random = Guid.NewGuid().ToByteArray();
+            return new Guid((int)(milliseconds >> 16), (short)milliseconds, BitConverter.ToInt16(random, 6), random[8..]);
+        }
     }
 }
 

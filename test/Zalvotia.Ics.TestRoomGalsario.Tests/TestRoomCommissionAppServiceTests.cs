@@ -55,7 +55,8 @@ public class TestRoomCommissionAppServiceTests : TestRoomGalsarioTestBase
     {
         var created = await CreateCommissionAsync(TestRoomCommissionType.CzjgjwlgcZdjcqk, "JC-01-0001", ["S1", "S2"]);
         // The event's sample row comes third and, the commission having no sample number, has none.
-        await PublishAsync(new KRecordEto { RecordId = created.Id, SampleId = Guid.NewGuid(), Age = 3, Details = [new() { Stress = 30 }] });
+        var eventData = new KRecordEto { RecordId = created.Id, SampleId = Guid.NewGuid(), Age = 3, Details = [new() { Stress = 30 }] };
+        await PublishAsync(eventData);
         Assert.NotEmpty((await CommissionAsync(s => s.GetAsync(created.Id))).SampleInfoList[0].TestItemList);
 
         var updated = await CommissionAsync(s => s.UpdateAsync(created.Id, new UpdateTestRoomCommissionDto
@@ -70,6 +71,7 @@ public class TestRoomCommissionAppServiceTests : TestRoomGalsarioTestBase
         Assert.Equal("JC-01-0002", updated.ReportNumber);
         var read = await CommissionAsync(s => s.GetAsync(created.Id));
         Assert.Equal(["A", "B", null], read.SampleInfoList.Select(d => d.SampleNumber));
+        Assert.Equal(eventData.SampleId, read.SampleInfoList[2].CommissionSampleId);
         Assert.Empty(read.SampleInfoList[2].TestItemList);
     }
 
