@@ -39,16 +39,7 @@ public class YRecordEventAppService : TestRoomGalsarioAppService, ITransientDepe
         var entity = await Repository.FindOrInsertAsync(GuidGenerator, eventData.RecordId, eventData.SampleId);
         var record = await RecordRepository.GetAsync(eventData.RecordId);
         var client = await YClientRepository.FirstOrDefaultAsync(d => d.CommissionRecordId == eventData.CommissionRecordId);
-
-        entity.CommissionRecordId = eventData.CommissionRecordId;
-        entity.CommissionSampleNumber = eventData.Code;
-        entity.SampleBaseInfo = eventData.Name;
-        entity.SampleBaseInfoEn = eventData.Name;
-        entity.SampleNumber = record.SampleNumber;
-        entity.CommissionUnit = client?.CreatorCompany;
-        entity.CommissionSampleLocation = client?.CreatorCompany;
-        entity.SampleMoldingDate = record.HandleDate;
-        entity.TestingDate = record.ReportDate?.ToString("yyyy年MM月dd日");
+        entity.SetRecord(record, eventData.CommissionRecordId, eventData.Code, eventData.Name, client?.CreatorCompany);
 
         await TestItemRepository.SaveTestItemsAsync(GuidGenerator, entity, GetHNTKYQDTestItemList(eventData));
     }

@@ -81,7 +81,8 @@ public class RecordEventTests : TestRoomGalsarioTestBase
     [Fact]
     public async Task W_event_judges_rebar_by_the_rule_of_its_material_or_passes_it_without_one()
     {
-        var commission = await CreateCommissionAsync(TestRoomCommissionType.钢筋原材料检测, "HT-01-0001", []);
+        var commission = await CreateCommissionAsync(TestRoomCommissionType.钢筋原材料检测, "HT-01-0001", [], d => d.SampleNumber = "YP-2");
+        await CallAsync<IWClientRepository, WClient>(r => r.InsertAsync(new WClient { CommissionRecordId = CommissionRecordId, CreatorCompany = "二工区" }, true));
         await CallAsync<IWRuleRepository, WRule>(r => r.InsertAsync(new WRule(Guid.NewGuid(), "HRB400E", "GB/T 1499.2", 400, 540, 1.25, 0, 16, 9), true));
         var ruled = WEvent(commission.Id, "HRB400E");
         var unruled = WEvent(commission.Id, "HRB500E");
@@ -89,6 +90,7 @@ public class RecordEventTests : TestRoomGalsarioTestBase
         await PublishAsync(unruled);
 
         var sample = await SampleAsync(commission.Id, ruled.SampleId);
+        Assert.Equal(("YP-2", "二工区"), (sample.SampleNumber, sample.CommissionUnit));
         Assert.Equal("LSXN", Assert.Single(sample.TestItemList).TestItemCode);
         Assert.Equal(["下屈服强度-强度-1 450.0 ≥400 合格", "下屈服强度-强度-2 390.0 ≥400 不合格"], Entries(sample, "LSXN", "XQFQD-QD"));
         Assert.Equal(["断后伸长率-1 24.5 ≥16 合格", "断后伸长率-2 15.0 ≥16 不合格"], Entries(sample, "LSXN", "A"));

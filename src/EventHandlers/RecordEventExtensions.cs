@@ -5,10 +5,10 @@ using Zalvotia.Ics.TestRoomGalsario.Records.Dtos;
 namespace Zalvotia.Ics.TestRoomGalsario.EventHandlers;
 
 /// <summary>
-/// The storing steps that the W and Y record event services share with K's: a repeated event
+/// The steps that the W and Y record event services share, as K's does them: a repeated event
 /// updates the rows it made before.
 /// </summary>
-public static class RecordEventRepositoryExtensions
+public static class RecordEventExtensions
 {
     /// <summary>
     /// The sample row of the record (the commission) and sample, made and saved when missing.
@@ -23,6 +23,23 @@ public static class RecordEventRepositoryExtensions
                 TestRoomRecordId = recordId,
                 TestRoomCommissionId = recordId
             }, true);
+    }
+
+    /// <summary>
+    /// Fills the sample row from the event's record (the commission), the event and its client.
+    /// </summary>
+    public static void SetRecord(this TestRoomCommissionSampleInfo sample, TestRoomCommission record,
+        Guid commissionRecordId, string code, string name, string creatorCompany)
+    {
+        sample.CommissionRecordId = commissionRecordId;
+        sample.CommissionSampleNumber = code;
+        sample.SampleBaseInfo = name;
+        sample.SampleBaseInfoEn = name;
+        sample.SampleNumber = record.SampleNumber;
+        sample.CommissionUnit = creatorCompany;
+        sample.CommissionSampleLocation = creatorCompany;
+        sample.SampleMoldingDate = record.HandleDate;
+        sample.TestingDate = record.ReportDate?.ToString("yyyy年MM月dd日");
     }
 
     /// <summary>
