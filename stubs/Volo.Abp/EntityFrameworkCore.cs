@@ -19,7 +19,6 @@ namespace Volo.Abp.EntityFrameworkCore
         {
             // As ABP does, an entity added with an empty Guid key gets a new one.
             ChangeTracker.Tracked += (_, e) => SetNewGuidId(e.Entry);
-            ChangeTracker.StateChanged += (_, e) => SetNewGuidId(e.Entry);
         }
 
         protected override void OnModelCreating(ModelBuilder modelBuilder)
