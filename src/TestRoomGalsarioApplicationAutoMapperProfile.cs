@@ -76,7 +76,11 @@ public class TestRoomGalsarioApplicationAutoMapperProfile : AutoMapper.Profile
         CreateMap<TestRoomCommissionSampleInfoDto, SyncCommissionUploadSampleInfoListDto>(AutoMapper.MemberList.Source);
         CreateMap<TestRoomCommissionSampleInfoDto, SyncReportUploadInputSampleInfoListDto>(AutoMapper.MemberList.Source);
         
-        CreateMap<TestRoomCommissionSampleInfoTestItemDto, TestItemListDto>(AutoMapper.MemberList.Source);
+        CreateMap<TestRoomCommissionSampleInfoTestItemDto, TestItemListDto>(AutoMapper.MemberList.Source).ForMember(_ => _.TestClassificationList, opts =>
+        {
+            // The result rows are those that each classification keeps in ListInfo, in order.
+            opts.MapFrom((s, d) => s.TestClassificationList.SelectMany(c => System.Text.Json.JsonSerializer.Deserialize<List<TestClassificationListDto>>(c.ListInfo)).ToList());
+        });
         CreateMap<TestRoomCommissionTestClassificationDto, TestClassificationListDto>(AutoMapper.MemberList.Source);
         
         #endregion

@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
+using Zalvotia.Ics.TestRoom.Enums;
 using Zalvotia.Ics.TestRoom.Records.Etos;
 using Zalvotia.Ics.TestRoomGalsario.Enums;
 using Zalvotia.Ics.TestRoomGalsario.Infos;
@@ -44,7 +45,11 @@ public class SubmitReportTests : TestRoomGalsarioTestBase
             d.FileName = "commission.pdf";
         });
         await CommissionAsync(s => s.UpdateReportAsync(created.Id, new UpdateReportTestRoomCommissionDto { ReportFilePath = "r.pdf", ReportFileName = "report.pdf" }));
-        await PublishAsync(new KRecordEto { RecordId = created.Id, SampleId = Guid.NewGuid(), Age = 28, Details = [new() { Stress = 30 }] });
+        await PublishAsync(new KRecordEto
+        {
+            RecordId = created.Id, SampleId = Guid.NewGuid(), Age = 28, RuleYMinValue = 25, RuleZMinValue = 4,
+            Details = [new() { Stress = 30 }, new() { Stress = 20 }, new() { Type = KDetailType.Bending, Stress = 5 }]
+        });
 
         Assert.Equal("报告提交成功", await CommissionAsync(s => s.SubmitReportAsync(created.Id)));
         await listening;
@@ -61,7 +66,11 @@ public class SubmitReportTests : TestRoomGalsarioTestBase
         var report = JsonDocument.Parse(received[2].Body).RootElement;
         Assert.Equal("HT-01-0001", report.GetProperty("reportNumber").GetString());
         var testItems = Assert.Single(report.GetProperty("sampleInfoList").EnumerateArray()).GetProperty("testItemList");
-        Assert.Equal(["抗压强度", "抗折强度"], testItems.EnumerateArray().Select(t => t.GetProperty("testItemName").GetString()).Order());
+        var rows = testItems.EnumerateArray().ToDictionary(t => t.GetProperty("testItemName").GetString()!, t => t.GetProperty("testClassificationList")
+            .EnumerateArray().Select(r => string.Join(" ", new[] { "testClassification", "detectionResult", "standardRequirements", "singleItemJudgment" }
+                .Select(name => r.GetProperty(name).GetString()))));
+        Assert.Equal(["28d-单块值-1 30.0 ≥25.0 合格", "28d-单块值-2 20.0 ≥25.0 不合格", "28d-平均值-1 25.0 ≥25.0 合格"], rows["抗压强度"]);
+        Assert.Equal(["28d-单块值-1 5.0 ≥4.0 合格", "28d-平均值-1 5.0 ≥4.0 合格"], rows["抗折强度"]);
         Assert.Contains("report.pdf", received[3].Body);
         Assert.Contains("REPORT-FILE", received[3].Body);
     }
