@@ -27,7 +27,7 @@ public class GalsarioApiService : IGalsarioApiService, ITransientDependency
     }
     /// <summary>
     /// Posts input as JSON to url relative to the configured base URL. The response body is
-    /// returned whatever the status code. An HTTP error status is only logged, not thrown.
+    /// returned; an HTTP error status, or no answer, is logged and thrown.
     /// </summary>
     public virtual async Task<string> PostAsync(string url, object input)
     {
@@ -48,12 +48,13 @@ public class GalsarioApiService : IGalsarioApiService, ITransientDependency
         Logger.LogInformation("url:{0}", request.Resource);
         Logger.LogInformation("body:{0}", body);
         Logger.LogInformation("response:[{0}]{1}", response.StatusCode, response.Content);
+        response.ThrowIfError();
         return response.Content;
     }
 
     /// <summary>
-    /// Sends one file as multipart form data along with its number and type. As with PostAsync, the
-    /// content is returned without checking the status.
+    /// Sends one file as multipart form data along with its number and type. As with PostAsync, an
+    /// error status is thrown.
     /// </summary>
     public virtual async Task<string> CommissionOrReportUploadAsync(CommissionOrReportUploadDto input)
     {
@@ -75,6 +76,7 @@ public class GalsarioApiService : IGalsarioApiService, ITransientDependency
         Logger.LogInformation("number:{0}", input.Number);
         Logger.LogInformation("type:{0}", input.Type);
         Logger.LogInformation("response:[{0}]{1}", response.StatusCode, response.Content);
+        response.ThrowIfError();
         return response.Content;
     }
 

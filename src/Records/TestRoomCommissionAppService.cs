@@ -64,8 +64,8 @@ namespace Zalvotia.Ics.TestRoomGalsario.Records
              entity.EntrustTitle = L[$"TestRoomCommissionType.{entity.Type}"];
              entity.SampleTitle = L[$"TestRoomCommissionTypeReport.{entity.Type}"];
              await base.MapToEntityAsync(updateInput, entity);
-             var SampleInfoList = await SampleInfoRepository.GetListAsync(_ => _.TestRoomCommissionId == entity.Id, true);
-             for (int i = 0; i < SampleInfoList.Count; i++)
+             var SampleInfoList = (await SampleInfoRepository.GetListAsync(_ => _.TestRoomCommissionId == entity.Id, true)).OrderBy(d => d.OrderNum).ToList();
+             for (int i = 0; i < SampleInfoList.Count && i < updateInput.SampleInfoList.Count; i++)
              {
                  ObjectMapper.Map(updateInput.SampleInfoList[i], SampleInfoList[i]);
              }
@@ -195,6 +195,7 @@ namespace Zalvotia.Ics.TestRoomGalsario.Records
 
         public virtual async Task<TestRoomCommissionDto> UpdateReportAsync(Guid id, UpdateReportTestRoomCommissionDto input)
         {
+            await CheckUpdatePolicyAsync();
             var entity = await GetEntityByIdAsync(id);
 
           if (!string.IsNullOrEmpty(input.ReportFilePath))

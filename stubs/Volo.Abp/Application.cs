@@ -186,6 +186,14 @@ namespace Volo.Abp.Application.Services
             await Repository.DeleteAsync(id, autoSave: true);
         }
 
+        /// <summary>
+        /// Sign-in is not rebuilt: no user is checked against UpdatePolicyName.
+        /// </summary>
+        protected virtual Task CheckUpdatePolicyAsync()
+        {
+            return Task.CompletedTask;
+        }
+
         protected virtual async Task<TEntity> GetEntityByIdAsync(TKey id)
         {
             return await Repository.GetAsync(id);

@@ -75,6 +75,24 @@ public class SubmitReportTests : TestRoomGalsarioTestBase
         Assert.Contains("REPORT-FILE", received[3].Body);
     }
 
+    [Fact]
+    public async Task Submit_fails_when_the_platform_answers_an_error_status()
+    {
+        using var listener = new HttpListener();
+        listener.Prefixes.Add(ApiBaseUrl + "/");
+        listener.Start();
+        var answering = Task.Run(async () =>
+        {
+            var context = await listener.GetContextAsync();
+            context.Response.StatusCode = 500;
+            context.Response.Close(Encoding.UTF8.GetBytes("{\"code\":500}"), false);
+        });
+        var created = await CreateCommissionAsync(TestRoomCommissionType.CzjgjwlgcZdjcqk, "HT-01-0001", []);
+
+        await Assert.ThrowsAsync<HttpRequestException>(() => CommissionAsync(s => s.SubmitReportAsync(created.Id)));
+        await answering;
+    }
+
     private static int GetFreePort()
     {
         using var socket = new TcpListener(IPAddress.Loopback, 0);

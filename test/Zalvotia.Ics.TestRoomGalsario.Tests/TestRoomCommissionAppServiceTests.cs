@@ -51,18 +51,20 @@ public class TestRoomCommissionAppServiceTests : TestRoomGalsarioTestBase
     }
 
     [Fact]
-    public async Task Update_sets_titles_and_company_and_maps_samples_by_index_clearing_test_items_of_unnumbered()
+    public async Task Update_sets_titles_and_company_and_maps_samples_in_their_order_clearing_test_items_of_unnumbered()
     {
         var created = await CreateCommissionAsync(TestRoomCommissionType.CzjgjwlgcZdjcqk, "JC-01-0001", ["S1", "S2"]);
-        // The event's sample row comes third and, the commission having no sample number, has none.
+        // The event's sample row is made last but, with OrderNum 0, is read first; the commission
+        // having no sample number, it has none.
         var eventData = new KRecordEto { RecordId = created.Id, SampleId = Guid.NewGuid(), Age = 3, Details = [new() { Stress = 30 }] };
         await PublishAsync(eventData);
         Assert.NotEmpty((await CommissionAsync(s => s.GetAsync(created.Id))).SampleInfoList[0].TestItemList);
 
+        // In the order read, the last sample (S2) left out.
         var updated = await CommissionAsync(s => s.UpdateAsync(created.Id, new UpdateTestRoomCommissionDto
         {
             EntrustNumber = "JC-01-0002",
-            SampleInfoList = [new() { OrderNum = 1, SampleNumber = "A" }, new() { OrderNum = 2, SampleNumber = "B" }, new() { OrderNum = 3 }]
+            SampleInfoList = [new() { OrderNum = 3 }, new() { OrderNum = 1, SampleNumber = "A" }]
         }));
 
         Assert.Equal("水泥物理性能检测委托单", updated.EntrustTitle);
@@ -70,7 +72,7 @@ public class TestRoomCommissionAppServiceTests : TestRoomGalsarioTestBase
         Assert.Equal("工地试验室", updated.ConstructionCompany);
         Assert.Equal("JC-01-0002", updated.ReportNumber);
         var read = await CommissionAsync(s => s.GetAsync(created.Id));
-        Assert.Equal(["A", "B", null], read.SampleInfoList.Select(d => d.SampleNumber));
+        Assert.Equal(["A", "S2", null], read.SampleInfoList.Select(d => d.SampleNumber));
         Assert.Equal(eventData.SampleId, read.SampleInfoList[2].CommissionSampleId);
         Assert.Empty(read.SampleInfoList[2].TestItemList);
     }
