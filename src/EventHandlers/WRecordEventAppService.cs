@@ -74,8 +74,6 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
             TestClassificationList = new List<CreateTestRoomCommissionTestClassificationDto>()
         };
 
-        // All load rows are added before any strength row, so the entry read at line 78 is the
-        // first detail's load row.
         foreach (YDetailEto item in eventData.Details)
             temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
             {
@@ -92,20 +90,19 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
                 DetectionResult = item.Stress.ToString("0.0")
             });
 
-        // When Details has entries, this is the first load row. A coefficient it does not carry is
-        // reported as "1".
-        CreateTestRoomCommissionTestClassificationDto tcc = temp.TestClassificationList.First();
+        // The first detail's coefficient. With none, or no detail, it is reported as "1".
+        YDetailEto tcc = eventData.Details.FirstOrDefault();
         temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
         {
             Code = "HSXS",
             TestClassification = "换算系数",
-            DetectionResult = tcc.Coefficient ?? "1",
+            DetectionResult = tcc?.Coefficient ?? "1",
         });
 
-        // The stress total is always divided by three and kept to one decimal. Example: 30.2 +
-        // 31.5 + 29.9 = 91.6, /3 = 30.533, *10 = 305.33, Convert.ToInt32 gives 305, /10 gives
-        // 30.5.
-        double zhexedWkyqd = Convert.ToInt32(eventData.Details.Sum(d => d.Stress) / 3 * 10) / 10d;
+        // The stress total is divided by the number of details and kept to one decimal. Example:
+        // 30.2 + 31.5 + 29.9 = 91.6, /3 = 30.533, *10 = 305.33, Convert.ToInt32 gives 305, /10
+        // gives 30.5.
+        double zhexedWkyqd = Convert.ToInt32(eventData.Details.Sum(d => d.Stress) / Math.Max(eventData.Details.Count, 1) * 10) / 10d;
         double dpkyqd = GetDesignStress(eventData.StrengthLevel);
         temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
         {
@@ -115,14 +112,14 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
         });
 
         // This is a percentage of the design strength. Example: 30.5 / 30 * 100 = 101.67, shown as
-        // "102".
+        // "102". A grade that is not listed gives none.
         double fer = zhexedWkyqd / dpkyqd * 100;
 
         temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
         {
             Code = "DDSJQD",
             TestClassification = "达到设计强度",
-            DetectionResult = fer.ToString("0"),
+            DetectionResult = dpkyqd > 0 ? fer.ToString("0") : "",
         });
 
         return new List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto>() { temp };
@@ -292,7 +289,8 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
             }
             foreach (var item in input.Details)
             {
-                double value = item.Rm / item.ReL;
+                // Tensile strength to the rule's minimum ReL; 0 when the rule sets no minimum.
+                double value = rule.MinReL > 0 ? item.Rm / rule.MinReL : 0;
                 temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
                 {
                     Code = "R0mReL",
@@ -312,8 +310,8 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
                     Code = "R0eLReL",
                     TestClassification = "R0eL/ReL",
                     DetectionResult = FormatFloat(value),
-                    StandardRequirements = rule.MaxRelRel > 0 ? "≥" + rule.MaxRelRel.ToString() : "",
-                    SingleItemJudgment = value < rule.MaxRelRel ? "不合格" : "合格",
+                    StandardRequirements = rule.MaxRelRel > 0 ? "≤" + rule.MaxRelRel.ToString() : "",
+                    SingleItemJudgment = rule.MaxRelRel > 0 && value > rule.MaxRelRel ? "不合格" : "合格",
                 });
             }
 

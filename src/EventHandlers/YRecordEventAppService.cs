@@ -47,8 +47,7 @@ public class YRecordEventAppService : TestRoomGalsarioAppService, ITransientDepe
     /// <summary>
     /// Builds the single compressive-strength test item for one record. Entries go in a fixed
     /// order: one load per detail, one stress per detail, then the conversion factor, the group
-    /// representative value and the percent of design strength. Throws if Details is empty, because
-    /// First() has nothing to return.
+    /// representative value and the percent of design strength.
     /// </summary>
     protected virtual List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto> GetHNTKYQDTestItemList(YRecordEto eventData)
     {
@@ -82,18 +81,19 @@ public class YRecordEventAppService : TestRoomGalsarioAppService, ITransientDepe
             });
         }
 
-        // This is the first load entry. Its Coefficient is read, and "1" is sent when it is null.
-        var firstDetail = item.TestClassificationList.First();
+        // This is the first detail. Its Coefficient is read, and "1" is sent when it is null or
+        // there is no detail.
+        var firstDetail = eventData.Details.FirstOrDefault();
         item.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto
         {
             Code = "HSXS",
             TestClassification = "换算系数",
-            DetectionResult = firstDetail.Coefficient ?? "1",
+            DetectionResult = firstDetail?.Coefficient ?? "1",
         });
         //（试件平均值/设计值）×100%
-        var average = Convert.ToInt32(eventData.Details.Sum(d => d.Stress) / 3 * 10) / 10d;
+        var average = Convert.ToInt32(eventData.Details.Sum(d => d.Stress) / Math.Max(eventData.Details.Count, 1) * 10) / 10d;
         var strengthLevel = eventData.StrengthLevel;
-        // An unrecognised grade yields 0 here.
+        // An unrecognised grade yields 0 here, and no percent is sent.
         var designStress = GetDesignStress(strengthLevel); // 单位 mpa
         item.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto
         {
@@ -107,7 +107,7 @@ public class YRecordEventAppService : TestRoomGalsarioAppService, ITransientDepe
         {
             Code = "DDSJQD",
             TestClassification = "达到设计强度",
-            DetectionResult = test.ToString("0"),
+            DetectionResult = designStress > 0 ? test.ToString("0") : "",
         });
         return new List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto>{
             item,

@@ -83,7 +83,7 @@ public class RecordEventTests : TestRoomGalsarioTestBase
     {
         var commission = await CreateCommissionAsync(TestRoomCommissionType.钢筋原材料检测, "HT-01-0001", [], d => d.SampleNumber = "YP-2");
         await CallAsync<IWClientRepository, WClient>(r => r.InsertAsync(new WClient { CommissionRecordId = CommissionRecordId, CreatorCompany = "二工区" }, true));
-        await CallAsync<IWRuleRepository, WRule>(r => r.InsertAsync(new WRule(Guid.NewGuid(), "HRB400E", "GB/T 1499.2", 400, 540, 1.25, 0, 16, 9), true));
+        await CallAsync<IWRuleRepository, WRule>(r => r.InsertAsync(new WRule(Guid.NewGuid(), "HRB400E", "GB/T 1499.2", 400, 540, 1.25, 1.05, 16, 9), true));
         var ruled = WEvent(commission.Id, "HRB400E");
         var unruled = WEvent(commission.Id, "HRB500E");
         await PublishAsync(ruled);
@@ -94,6 +94,8 @@ public class RecordEventTests : TestRoomGalsarioTestBase
         Assert.Equal("LSXN", Assert.Single(sample.TestItemList).TestItemCode);
         Assert.Equal(["下屈服强度-强度-1 450.0 ≥400 合格", "下屈服强度-强度-2 390.0 ≥400 不合格"], Entries(sample, "LSXN", "XQFQD-QD"));
         Assert.Equal(["断后伸长率-1 24.5 ≥16 合格", "断后伸长率-2 15.0 ≥16 不合格"], Entries(sample, "LSXN", "A"));
+        Assert.Equal(["R0m/ReL-1 1.5 ≥1.25 合格", "R0m/ReL-2 1.5 ≥1.25 合格"], Entries(sample, "LSXN", "R0mReL"));
+        Assert.Equal(["R0eL/ReL-1 1.1 ≤1.05 不合格", "R0eL/ReL-2 1.0 ≤1.05 合格"], Entries(sample, "LSXN", "R0eLReL"));
         Assert.Equal(["下屈服强度-强度-1 450.0  合格", "下屈服强度-强度-2 390.0  合格"], Entries(await SampleAsync(commission.Id, unruled.SampleId), "LSXN", "XQFQD-QD"));
     }
 
@@ -115,20 +117,23 @@ public class RecordEventTests : TestRoomGalsarioTestBase
     }
 
     [Fact]
-    public async Task Y_event_stores_the_representative_value_and_the_percent_of_design_strength()
+    public async Task Y_event_stores_the_coefficient_the_representative_value_and_the_percent_of_design_strength()
     {
         var commission = await CreateCommissionAsync(TestRoomCommissionType.CzjgjwlgcZdjcqk, "JC-01-0001", []);
         var eventData = new YRecordEto
         {
             RecordId = commission.Id, SampleId = Guid.NewGuid(), StrengthLevel = " c30 ",
-            Details = [new() { Load = 679.5, Stress = 30.2 }, new() { Load = 708.8, Stress = 31.5 }, new() { Load = 672.8, Stress = 29.9 }]
+            Details = [new() { Load = 679.5, Stress = 30.2, Coefficient = "0.95" }, new() { Load = 708.8, Stress = 31.5 }, new() { Load = 672.8, Stress = 29.9 }]
         };
         await PublishAsync(eventData);
+        var empty = new YRecordEto { RecordId = commission.Id, SampleId = Guid.NewGuid(), StrengthLevel = "C30" };
+        await PublishAsync(empty);
 
         var sample = await SampleAsync(commission.Id, eventData.SampleId);
         Assert.Equal(["组试件抗压强度代表值-1 30.5  "], Entries(sample, "KYQD", "ZSJKYQDDBZ"));
         Assert.Equal(["达到设计强度-1 102  "], Entries(sample, "KYQD", "DDSJQD"));
-        Assert.Equal(["换算系数-1 1  "], Entries(sample, "KYQD", "HSXS"));
+        Assert.Equal(["换算系数-1 0.95  "], Entries(sample, "KYQD", "HSXS"));
         Assert.Equal(3, Entries(sample, "KYQD", "PHHZ").Count);
+        Assert.Equal(["换算系数-1 1  "], Entries(await SampleAsync(commission.Id, empty.SampleId), "KYQD", "HSXS"));
     }
 }

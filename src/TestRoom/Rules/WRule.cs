@@ -4,8 +4,8 @@ using Volo.Abp.Domain.Repositories;
 namespace Zalvotia.Ics.TestRoom.Rules;
 
 /// <summary>
-/// The least values that a material (Name, e.g. HRB400E) must reach on the universal tester (W);
-/// 0 sets no limit.
+/// The least values that a material (Name, e.g. HRB400E) must reach on the universal tester (W),
+/// and the most (MaxRelRel) that its measured to specified ReL may be; 0 sets no limit.
 /// </summary>
 public class WRule : AggregateRoot<Guid>
 {

@@ -77,4 +77,8 @@ public class YDetailEto
 {
     public double Load { get; set; }
     public double Stress { get; set; }
+    /// <summary>
+    /// The conversion coefficient of the specimen's size; null when none applies.
+    /// </summary>
+    public string Coefficient { get; set; }
 }
