@@ -36,7 +36,7 @@ public class GalsarioApiService : IGalsarioApiService, ITransientDependency
         if (string.IsNullOrEmpty(baseUrl)) {
             throw new Exception("ApiBaseUrl is not configured.");
         }
-        var client = new RestClient(new RestClientOptions(baseUrl), null, null, false);
+        using var client = new RestClient(new RestClientOptions(baseUrl), null, null, false);
         var request = new RestRequest(url, Method.Post);
         request.AddHeader("token", "YOUR_API_TOKEN");
         request.AddHeader("Content-Type", "application/json");
@@ -63,7 +63,7 @@ public class GalsarioApiService : IGalsarioApiService, ITransientDependency
             throw new Exception("ApiBaseUrl is not configured.");
         }
 
-        var client = new RestClient(new RestClientOptions(baseUrl), null, null, false);
+        using var client = new RestClient(new RestClientOptions(baseUrl), null, null, false);
         var request = new RestRequest("/tz/concrete/external/commissionOrReportUpload", Method.Post);
         request.AddHeader("token", "YOUR_API_TOKEN");
         // Forces multipart even when the file field alone would not.
