@@ -10,7 +10,7 @@ using Volo.Abp.Uow;
 namespace Zalvotia.Ics.TestRoomGalsario.EventHandlers
 {
     /// <summary>
-    /// 考生记录创建活动
+    /// Receives distributed cement press (K) record events and passes each one to the record service.
     /// </summary>
     public class KRecordEtoDistributedEventHandler :
         IDistributedEventHandler<KRecordEto>,

@@ -118,33 +118,33 @@ namespace Zalvotia.Ics.TestRoomGalsario.EventHandlers
                     // Grouping by code keeps all per-specimen values under one classification. For
                     // example, 28d-DKZ holds every specimen and 28d-PJZ holds the average.
                     var groups = item.TestClassificationList.GroupBy(d => d.Code);
-                    foreach (var gItem in groups)
+                    foreach (var group in groups)
                     {
-                        var classification = testItem.TestClassificationList.FirstOrDefault(d => d.Code == gItem.Key);
+                        var classification = testItem.TestClassificationList.FirstOrDefault(d => d.Code == group.Key);
                         if (null == classification)
                         {
                             classification= new TestRoomCommissionTestClassification(GuidGenerator.Create());
                             classification.TestRoomCommissionSampleInfoTestItemId = testItem.Id;
-                            classification.Code = gItem.Key;
+                            classification.Code = group.Key;
                             // The label of the first entry in the group names a new
                             // classification.
-                            classification.TestClassification = gItem.FirstOrDefault()?.TestClassification ?? "";
+                            classification.TestClassification = group.FirstOrDefault()?.TestClassification ?? "";
                             testItem.TestClassificationList.Add(classification);
 
                         }
 
-                        var nGItemList=gItem.ToList();
+                        var entries=group.ToList();
                         int i = 1;
                         // Numbers each entry within its group. Three compressive specimens at 3
                         // days become 3d-单块值-1, -2 and -3.
-                        foreach (var nGItem in nGItemList)
+                        foreach (var entry in entries)
                         {
-                            nGItem.TestClassification = classification.TestClassification + "-" + i;
+                            entry.TestClassification = classification.TestClassification + "-" + i;
                             i++;
                         }
 
                         // Replaces the classification's stored entries with this numbered group.
-                        classification.SaveListInfo(nGItemList);
+                        classification.SaveListInfo(entries);
                       
                     }
 
@@ -160,7 +160,7 @@ namespace Zalvotia.Ics.TestRoomGalsario.EventHandlers
         {
             // Returns either both items or none. Both items are added even when they hold no
             // entries.
-            var temList = new List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto>();           
+            var testItemList = new List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto>();           
 
             if (input.Details.Count > 0)
             {
@@ -246,10 +246,10 @@ namespace Zalvotia.Ics.TestRoomGalsario.EventHandlers
                 }
                 
                 // The order is compressive first, then flexural.
-                temList.AddRange(new[] { kItem,zItem});
+                testItemList.AddRange(new[] { kItem,zItem});
             }
 
-            return temList;
+            return testItemList;
         }
 
         private string FormatFloat(double v)

@@ -67,7 +67,7 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
     /// </summary>
     protected virtual List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto> GetHNTKYQDTestItemList(YRecordEto eventData)
     {
-        CreateUpdateTestRoomCommissionSampleInfoTestItemDto temp = new CreateUpdateTestRoomCommissionSampleInfoTestItemDto()
+        CreateUpdateTestRoomCommissionSampleInfoTestItemDto testItem = new CreateUpdateTestRoomCommissionSampleInfoTestItemDto()
         {
             TestItemCode = "KYQD",
             TestItemName = "抗压强度",
@@ -75,7 +75,7 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
         };
 
         foreach (YDetailEto item in eventData.Details)
-            temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+            testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
             {
                 Code = "PHHZ",
                 TestClassification = "破坏荷载",
@@ -83,7 +83,7 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
             });
 
         foreach (YDetailEto item in eventData.Details)
-            temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+            testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
             {
                 Code = "KYQD",
                 TestClassification = "抗压强度",
@@ -91,38 +91,38 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
             });
 
         // The first detail's coefficient. With none, or no detail, it is reported as "1".
-        YDetailEto tcc = eventData.Details.FirstOrDefault();
-        temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+        YDetailEto firstDetail = eventData.Details.FirstOrDefault();
+        testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
         {
             Code = "HSXS",
             TestClassification = "换算系数",
-            DetectionResult = tcc?.Coefficient ?? "1",
+            DetectionResult = firstDetail?.Coefficient ?? "1",
         });
 
         // The stress total is divided by the number of details and kept to one decimal. Example:
         // 30.2 + 31.5 + 29.9 = 91.6, /3 = 30.533, *10 = 305.33, Convert.ToInt32 gives 305, /10
         // gives 30.5.
-        double zhexedWkyqd = Convert.ToInt32(eventData.Details.Sum(d => d.Stress) / Math.Max(eventData.Details.Count, 1) * 10) / 10d;
-        double dpkyqd = GetDesignStress(eventData.StrengthLevel);
-        temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+        double average = Convert.ToInt32(eventData.Details.Sum(d => d.Stress) / Math.Max(eventData.Details.Count, 1) * 10) / 10d;
+        double designStress = GetDesignStress(eventData.StrengthLevel);
+        testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
         {
             Code = "ZSJKYQDDBZ",
             TestClassification = "组试件抗压强度代表值",
-            DetectionResult = zhexedWkyqd.ToString("0.0"),
+            DetectionResult = average.ToString("0.0"),
         });
 
         // This is a percentage of the design strength. Example: 30.5 / 30 * 100 = 101.67, shown as
         // "102". A grade that is not listed gives none.
-        double fer = zhexedWkyqd / dpkyqd * 100;
+        double percent = average / designStress * 100;
 
-        temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+        testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
         {
             Code = "DDSJQD",
             TestClassification = "达到设计强度",
-            DetectionResult = dpkyqd > 0 ? fer.ToString("0") : "",
+            DetectionResult = designStress > 0 ? percent.ToString("0") : "",
         });
 
-        return new List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto>() { temp };
+        return new List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto>() { testItem };
     }
     /// <summary>
     /// Maps a grade such as "C30" to its design strength of 30. Grades that are not listed return
@@ -130,18 +130,18 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
     /// </summary>
     private double GetDesignStress(string strengthLevel)
     {
-        Dictionary<string, double> res = new Dictionary<string, double>();
+        Dictionary<string, double> dictionary = new Dictionary<string, double>();
 
         // The keys run from C10 to C95 in steps of 5. C100 and up, and grades between the steps,
         // are not listed.
         for (int d = 10; d < 100; d += 5)
-            res.Add($"C{d}", d);
+            dictionary.Add($"C{d}", d);
 
         // Trimming and upper-casing let " c30 " match "C30".
         string level = strengthLevel.Trim().ToUpper();
 
-        if (res.ContainsKey(level))
-            return res[level];
+        if (dictionary.ContainsKey(level))
+            return dictionary[level];
 
         return 0;
     }
@@ -165,11 +165,11 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
     /// </summary>
     protected virtual async Task<List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto>> GetGJJXLJTWTDTestItemListAsync(WRecordEto input)
     {
-        var tlist = new List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto>();
+        var testItemList = new List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto>();
 
         if (input.Details.Count > 0)
         {
-            CreateUpdateTestRoomCommissionSampleInfoTestItemDto temp = new()
+            CreateUpdateTestRoomCommissionSampleInfoTestItemDto testItem = new()
             {
                 TestItemCode = "JTJXKLQD",
                 TestItemName = "接头极限抗拉强度",
@@ -181,7 +181,7 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
             const string judgment = "f0mst≥fstk钢筋拉断 或 f0mst≥1.10fstk";
             foreach (var item in input.Details)
             {
-                temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+                testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
                 {
                     Code = "JXHZ",
                     TestClassification = "极限荷载",
@@ -190,7 +190,7 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
                     SingleItemJudgment = "合格",
                 });
 
-                temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+                testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
                 {
                     Code = "KLQDSCHZ",
                     TestClassification = "抗拉强度实测荷载f0mst",
@@ -200,10 +200,10 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
                 });
             }
 
-            tlist.AddRange(new[] { temp });
+            testItemList.Add(testItem);
         }
 
-        return tlist;
+        return testItemList;
     }
 
     /// <summary>
@@ -211,7 +211,7 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
     /// </summary>
     protected virtual async Task<List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto>> GetGJYCLJCWTDTestItemListAsync(WRecordEto input)
     {
-        var res = new List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto>();
+        var testItemList = new List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto>();
 
         WRule? rule = await RuleRepository.GetByNameAsync(input.MaterialType);
         // With no matching rule, every minimum is 0. The requirement text is then blank, and a
@@ -220,7 +220,7 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
 
         if (input.Details.Count > 0)
         {
-            CreateUpdateTestRoomCommissionSampleInfoTestItemDto temp = new CreateUpdateTestRoomCommissionSampleInfoTestItemDto()
+            CreateUpdateTestRoomCommissionSampleInfoTestItemDto testItem = new CreateUpdateTestRoomCommissionSampleInfoTestItemDto()
             {
                 TestItemCode = "LSXN",
                 TestItemName = "拉伸性能",
@@ -229,7 +229,7 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
 
             // 下屈服强度-荷载
             foreach (var item in input.Details)
-                temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+                testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
                 {
                     Code = "XQFQD-HZ",
                     TestClassification = "下屈服强度-荷载",
@@ -240,7 +240,7 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
             // order follows this loop order.
             foreach (var item in input.Details)
             {
-                temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+                testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
                 {
                     Code = "XQFQD-QD",
                     TestClassification = "下屈服强度-强度",
@@ -253,7 +253,7 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
             // 抗拉强度-荷载
             foreach (var item in input.Details)
             {
-                temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+                testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
                 {
                     Code = "KLQD-HZ",
                     TestClassification = "抗拉强度-荷载",
@@ -263,7 +263,7 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
 
             foreach (var item in input.Details)
             {
-                temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+                testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
                 {
                     Code = "KLQD-QD",
                     TestClassification = "抗拉强度-强度",
@@ -277,21 +277,21 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
             {
                 // Ratio of tensile strength to the measured lower yield strength. Example: Rm 630
                 // / ReL 450 = 1.4.
-                double m = item.Rm / item.ReL;
-                temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+                double value = item.Rm / item.ReL;
+                testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
                 {
                     Code = "R0mR0eL",
                     TestClassification = "R0m/R0eL",
-                    DetectionResult = FormatFloat(m),
+                    DetectionResult = FormatFloat(value),
                     StandardRequirements = rule.MinRmReL > 0 ? "≥" + rule.MinRmReL.ToString() : "",
-                    SingleItemJudgment = m < rule.MinRmReL ? "不合格" : "合格",
+                    SingleItemJudgment = value < rule.MinRmReL ? "不合格" : "合格",
                 });
             }
             foreach (var item in input.Details)
             {
                 // Tensile strength to the rule's minimum ReL; 0 when the rule sets no minimum.
                 double value = rule.MinReL > 0 ? item.Rm / rule.MinReL : 0;
-                temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+                testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
                 {
                     Code = "R0mReL",
                     TestClassification = "R0m/ReL",
@@ -305,7 +305,7 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
                 // Measured ReL divided by the rule's minimum ReL. This is 0 when the rule sets no
                 // minimum. Example: 450 / 400 = 1.125, shown as "1.1".
                 double value = rule.MinReL > 0 ? item.ReL / rule.MinReL : 0;
-                temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+                testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
                 {
                     Code = "R0eLReL",
                     TestClassification = "R0eL/ReL",
@@ -318,7 +318,7 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
             // 断后伸长率
             foreach (var item in input.Details)
             {
-                temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+                testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
                 {
                     Code = "A",
                     TestClassification = "断后伸长率",
@@ -331,7 +331,7 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
             // This row carries no Code, unlike the rows above.
             foreach (var item in input.Details)
             {
-                temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+                testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
                 {
                     TestClassification = "最大力总延伸率",
                     DetectionResult = FormatFloat(item.Agt),
@@ -340,10 +340,10 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
                 });
             }
 
-            res.AddRange(new[] { temp });
+            testItemList.Add(testItem);
         }
 
-        return res;
+        return testItemList;
     }
 
     /// <summary>
@@ -353,7 +353,7 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
     {
         WRule? rule = await RuleRepository.GetByNameAsync(input.MaterialType);
 
-        CreateUpdateTestRoomCommissionSampleInfoTestItemDto temp = new CreateUpdateTestRoomCommissionSampleInfoTestItemDto()
+        CreateUpdateTestRoomCommissionSampleInfoTestItemDto testItem = new CreateUpdateTestRoomCommissionSampleInfoTestItemDto()
         {
             TestItemCode = "LSXN",
             TestItemName = "拉伸性能",
@@ -362,7 +362,7 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
 
         foreach (var item in input.Details)
         {
-            temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+            testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
             {
                 Code = "JCJG-HZ",
                 TestClassification = "荷载",
@@ -371,18 +371,18 @@ public class WRecordEventAppService : TestRoomGalsarioAppService
 
             // With no rule found, the minimum is 0. The requirement text is then blank, and the
             // verdict is based on zero.
-            double minNum = rule?.MinRm ?? 0;
-            temp.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
+            double minRm = rule?.MinRm ?? 0;
+            testItem.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto()
             {
                 Code = "JCJG-QD",
                 TestClassification = "强度",
-                StandardRequirements = minNum > 0 ? "≥" + minNum.ToString() : "",
+                StandardRequirements = minRm > 0 ? "≥" + minRm.ToString() : "",
                 DetectionResult = FormatFloat(item.Rm),
-                SingleItemJudgment = item.Rm < minNum ? "不合格" : "合格",
+                SingleItemJudgment = item.Rm < minRm ? "不合格" : "合格",
             });
         }
 
-        return new List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto>(1) { temp };
+        return new List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto>(1) { testItem };
     }
 
     /// <summary>

@@ -92,9 +92,8 @@ public class YRecordEventAppService : TestRoomGalsarioAppService, ITransientDepe
         });
         //（试件平均值/设计值）×100%
         var average = Convert.ToInt32(eventData.Details.Sum(d => d.Stress) / Math.Max(eventData.Details.Count, 1) * 10) / 10d;
-        var strengthLevel = eventData.StrengthLevel;
         // An unrecognised grade yields 0 here, and no percent is sent.
-        var designStress = GetDesignStress(strengthLevel); // 单位 mpa
+        var designStress = GetDesignStress(eventData.StrengthLevel); // 单位 mpa
         item.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto
         {
             Code = "ZSJKYQDDBZ",
@@ -102,12 +101,12 @@ public class YRecordEventAppService : TestRoomGalsarioAppService, ITransientDepe
             DetectionResult = average.ToString("0.0"),
         });
         // Example: 30.5 / 30 × 100 = 101.67, which is sent as "102".
-        var test = average / designStress*100;
+        var percent = average / designStress*100;
         item.TestClassificationList.Add(new CreateTestRoomCommissionTestClassificationDto
         {
             Code = "DDSJQD",
             TestClassification = "达到设计强度",
-            DetectionResult = designStress > 0 ? test.ToString("0") : "",
+            DetectionResult = designStress > 0 ? percent.ToString("0") : "",
         });
         return new List<CreateUpdateTestRoomCommissionSampleInfoTestItemDto>{
             item,
@@ -126,10 +125,10 @@ public class YRecordEventAppService : TestRoomGalsarioAppService, ITransientDepe
         {
             dictionary.Add($"C{i}", i);
         }
-        var deatailStrengthLevel = strengthLevel.Trim().ToUpper();
-        if (dictionary.ContainsKey(deatailStrengthLevel))
+        var level = strengthLevel.Trim().ToUpper();
+        if (dictionary.ContainsKey(level))
         {
-            return dictionary[deatailStrengthLevel];
+            return dictionary[level];
         }
         return 0;
     }
