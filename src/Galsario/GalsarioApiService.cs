@@ -36,7 +36,7 @@ public class GalsarioApiService : IGalsarioApiService, ITransientDependency
         if (string.IsNullOrEmpty(baseUrl)) {
             throw new Exception("ApiBaseUrl is not configured.");
         }
-        using var client = new RestClient(new RestClientOptions(baseUrl), null, null, false);
+        using var client = new RestClient(new RestClientOptions(baseUrl));
         var request = new RestRequest(url, Method.Post);
         request.AddHeader("token", "YOUR_API_TOKEN");
         request.AddHeader("Content-Type", "application/json");
@@ -63,7 +63,7 @@ public class GalsarioApiService : IGalsarioApiService, ITransientDependency
             throw new Exception("ApiBaseUrl is not configured.");
         }
 
-        using var client = new RestClient(new RestClientOptions(baseUrl), null, null, false);
+        using var client = new RestClient(new RestClientOptions(baseUrl));
         var request = new RestRequest("/tz/concrete/external/commissionOrReportUpload", Method.Post);
         request.AddHeader("token", "YOUR_API_TOKEN");
         // Forces multipart even when the file field alone would not.
@@ -84,8 +84,7 @@ public class GalsarioApiService : IGalsarioApiService, ITransientDependency
     {
         // DataType is always overwritten with 2, whatever the caller set.
         input.DataType = 2;
-        var result = await PostAsync($"/tz/concrete/external/syncCommissionUpload", input);
-        return result;
+        return await PostAsync("/tz/concrete/external/syncCommissionUpload", input);
     }
 
     public virtual async Task<string> SyncReportUploadAsync(SyncReportUploadInputDto input)
@@ -95,7 +94,6 @@ public class GalsarioApiService : IGalsarioApiService, ITransientDependency
         input.DataType = 2;
         input.ReportNumber = input.EntrustNumber;
         input.SampleTitle = input.EntrustTitle;
-        var result = await PostAsync($"/tz/concrete/external/syncReportUpload", input);
-        return result;
+        return await PostAsync("/tz/concrete/external/syncReportUpload", input);
     }
 }
