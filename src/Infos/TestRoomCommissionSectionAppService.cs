@@ -47,8 +47,8 @@ namespace Zalvotia.Ics.TestRoomGalsario.Infos
         /// </summary>
         public virtual async Task<ListResultDto<TestRoomCommissionSectionDto>> GetAllListAsync()
         {
-            var entitis = await Repository.GetListAsync();
-            return new ListResultDto<TestRoomCommissionSectionDto>(await MapToGetListOutputDtosAsync(entitis));
+            var entities = await Repository.GetListAsync();
+            return new ListResultDto<TestRoomCommissionSectionDto>(await MapToGetListOutputDtosAsync(entities));
         }
 
 

@@ -64,12 +64,12 @@ namespace Zalvotia.Ics.TestRoomGalsario.Records
              entity.EntrustTitle = L[$"TestRoomCommissionType.{entity.Type}"];
              entity.SampleTitle = L[$"TestRoomCommissionTypeReport.{entity.Type}"];
              await base.MapToEntityAsync(updateInput, entity);
-             var SampleInfoList = (await SampleInfoRepository.GetListAsync(_ => _.TestRoomCommissionId == entity.Id, true)).OrderBy(d => d.OrderNum).ToList();
-             for (int i = 0; i < SampleInfoList.Count && i < updateInput.SampleInfoList.Count; i++)
+             var sampleInfoList = (await SampleInfoRepository.GetListAsync(_ => _.TestRoomCommissionId == entity.Id, true)).OrderBy(d => d.OrderNum).ToList();
+             for (int i = 0; i < sampleInfoList.Count && i < updateInput.SampleInfoList.Count; i++)
              {
-                 ObjectMapper.Map(updateInput.SampleInfoList[i], SampleInfoList[i]);
+                 ObjectMapper.Map(updateInput.SampleInfoList[i], sampleInfoList[i]);
              }
-             entity.SampleInfoList = SampleInfoList;
+             entity.SampleInfoList = sampleInfoList;
              foreach (var item in entity.SampleInfoList)
              {
                  if (string.IsNullOrEmpty(item.SampleNumber))
@@ -218,39 +218,39 @@ namespace Zalvotia.Ics.TestRoomGalsario.Records
 
         public virtual async Task<string> GetNewEntrustSerialNumberAsync()
         {
-            var dFix = $"TZFZ-{DateTime.Today.Year}-";
-            var q = (await _repository.GetQueryableAsync()).Where(_ => _.EntrustSerialNumber.StartsWith(dFix)).OrderByDescending(_=>_.EntrustSerialNumber);
+            var prefix = $"TZFZ-{DateTime.Today.Year}-";
+            var q = (await _repository.GetQueryableAsync()).Where(_ => _.EntrustSerialNumber.StartsWith(prefix)).OrderByDescending(_=>_.EntrustSerialNumber);
 
 
             var entity = await _repository.AsyncExecuter.FirstOrDefaultAsync(q);
 
             if (entity != null && !string.IsNullOrEmpty(entity.EntrustSerialNumber))
             {
-                if (int.TryParse("1" + entity.EntrustSerialNumber.Replace(dFix, ""), out int number))
+                if (int.TryParse("1" + entity.EntrustSerialNumber.Replace(prefix, ""), out int number))
                 {
-                    return dFix + (number + 1).ToString().Substring(1);
+                    return prefix + (number + 1).ToString().Substring(1);
                 }
             }
 
-            return dFix + "0001";
+            return prefix + "0001";
         }
 
         public virtual async Task<string> GetNewEntrustNumberAsync(string contractNumber)
         {
-            var dFix = $"{contractNumber}-";
-            var q = (await _repository.GetQueryableAsync()).Where(_ => _.EntrustNumber.StartsWith(dFix)).OrderByDescending(_ => _.EntrustNumber);
+            var prefix = $"{contractNumber}-";
+            var q = (await _repository.GetQueryableAsync()).Where(_ => _.EntrustNumber.StartsWith(prefix)).OrderByDescending(_ => _.EntrustNumber);
 
             var entity = await _repository.AsyncExecuter.FirstOrDefaultAsync(q);
 
             if (entity != null && !string.IsNullOrEmpty(entity.EntrustNumber))
             {
-                if (int.TryParse("1" + entity.EntrustNumber.Replace(dFix, ""), out int number))
+                if (int.TryParse("1" + entity.EntrustNumber.Replace(prefix, ""), out int number))
                 {
-                    return dFix + (number + 1).ToString().Substring(1);
+                    return prefix + (number + 1).ToString().Substring(1);
                 }
             }
 
-            return dFix + "0001";
+            return prefix + "0001";
         }
     }
 

@@ -42,7 +42,7 @@ namespace Zalvotia.Ics.TestRoomGalsario.Records
             // or whitespace, so an empty input lists every item. Name matching is a substring
             // match translated by the query provider.
             return (await base.CreateFilteredQueryAsync(input))
-                .WhereIf(input.Type.HasValue, x => (int?)x.Type == (int?)input.Type)
+                .WhereIf(input.Type.HasValue, x => x.Type == input.Type)
                 .WhereIf(!input.Name.IsNullOrWhiteSpace(), x => x.Name.Contains(input.Name!));
         }
 
@@ -52,7 +52,7 @@ namespace Zalvotia.Ics.TestRoomGalsario.Records
         {
             // This skips CreateFilteredQueryAsync and paging, so every item of the given type is
             // returned in one list. An unknown type value simply yields an empty list.
-            var data = (await ReadOnlyRepository.GetQueryableAsync()).Where(_ => (int)_.Type == (int)type);
+            var data = (await ReadOnlyRepository.GetQueryableAsync()).Where(x => x.Type == type);
             var result = await AsyncExecuter.ToListAsync(data);
             return new ListResultDto<TestRoomCommissionTestItemDto>(
         await MapToGetListOutputDtosAsync(result!)
