@@ -32,11 +32,11 @@ public class TestRoomGalsarioApplicationAutoMapperProfile : AutoMapper.Profile
         {
             // Joins the list back into one comma-separated string; a null or empty list stores ""
             // rather than null, so a round trip of an empty list gives an empty list again.
-            opts.MapFrom((s, d) => s.TestItem != null && s.TestItem.Count >= 1 ? string.Join(",", (IEnumerable<string?>)s.TestItem) : "");
+            opts.MapFrom((s, d) => s.TestItem != null && s.TestItem.Count >= 1 ? string.Join(",", s.TestItem) : "");
         });
         CreateMap<UpdateTestRoomCommissionDto, TestRoomCommission>(AutoMapper.MemberList.Source).ForMember(_ => _.TestItem, opts =>
         {
-            opts.MapFrom((s, d) => s.TestItem != null && s.TestItem.Count >= 1 ? string.Join(",", (IEnumerable<string?>)s.TestItem) : "");
+            opts.MapFrom((s, d) => s.TestItem != null && s.TestItem.Count >= 1 ? string.Join(",", s.TestItem) : "");
         }).ForMember(_ => _.ReportNumber, opts =>
         {
             // On update the report number is always overwritten with the entrust number, so any
@@ -65,13 +65,13 @@ public class TestRoomGalsarioApplicationAutoMapperProfile : AutoMapper.Profile
         {
             // Upload payloads carry the test items as one comma-separated string, with "" when
             // there are none.
-            opts.MapFrom((s, d) => s.TestItem != null && s.TestItem.Count >= 1 ? string.Join(",", (IEnumerable<string>)s.TestItem) : "");
+            opts.MapFrom((s, d) => s.TestItem != null && s.TestItem.Count >= 1 ? string.Join(",", s.TestItem) : "");
         });
 
         //报告信息
         CreateMap<TestRoomCommissionDto, SyncReportUploadInputDto>(AutoMapper.MemberList.Source).ForMember(_ => _.TestItem, opts =>
         {
-            opts.MapFrom((s, d) => s.TestItem != null && s.TestItem.Count >= 1 ? string.Join(",", (IEnumerable<string>)s.TestItem) : "");
+            opts.MapFrom((s, d) => s.TestItem != null && s.TestItem.Count >= 1 ? string.Join(",", s.TestItem) : "");
         });
         CreateMap<TestRoomCommissionSampleInfoDto, SyncCommissionUploadSampleInfoListDto>(AutoMapper.MemberList.Source);
         CreateMap<TestRoomCommissionSampleInfoDto, SyncReportUploadInputSampleInfoListDto>(AutoMapper.MemberList.Source);
